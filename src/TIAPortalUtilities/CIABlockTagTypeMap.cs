@@ -216,7 +216,7 @@ namespace OpennessInterface.TIAPortalUtilities
             m_tDataTypeMap.Add(AddressHelper.TIA_HW_PTO, new TIATypeConversionDef("WORD", 2, DATATYPE.WORD, true));
             m_tDataTypeMap.Add(AddressHelper.TIA_HW_PWM, new TIATypeConversionDef("WORD", 2, DATATYPE.WORD, true));
             m_tDataTypeMap.Add(AddressHelper.TIA_HW_SUBMODULE, new TIATypeConversionDef("WORD", 2, DATATYPE.WORD, true));
-            m_tDataTypeMap.Add(AddressHelper.TIA_LReal, new TIATypeConversionDef("DOUBLE", 4, DATATYPE.DBL, true));
+            m_tDataTypeMap.Add(AddressHelper.TIA_LReal, new TIATypeConversionDef("DOUBLE", 8, DATATYPE.DBL, true));
             m_tDataTypeMap.Add(AddressHelper.TIA_OB_ANY, new TIATypeConversionDef("INT", 2, DATATYPE.SHORT, true));
             m_tDataTypeMap.Add(AddressHelper.TIA_OB_ATT, new TIATypeConversionDef("INT", 2, DATATYPE.SHORT, true));
             m_tDataTypeMap.Add(AddressHelper.TIA_OB_CYCLIC, new TIATypeConversionDef("INT", 2, DATATYPE.SHORT, true));

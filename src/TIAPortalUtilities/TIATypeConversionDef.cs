@@ -1,4 +1,3 @@
-using TOPCCBTAuto;
 using System.Collections.Generic;
 
 /* This class defines a structure that defines the variable */
@@ -11,7 +10,7 @@ namespace OpennessInterface.TIAPortalUtilities
     public class TIATypeConversionDef
     {
         public string strMnemonic;
-        public DATATYPE kepType;
+        public DATATYPE melvilinType;
         public int typeSize;
         public bool IsWritable;
         public bool IsArray;
@@ -21,10 +20,10 @@ namespace OpennessInterface.TIAPortalUtilities
         public List<TIAArrayDimension> Dimensions; 
 
         /* Constructor */
-        public TIATypeConversionDef(string strMnemonic, int typeSize, DATATYPE kepType, bool isWritable)
+        public TIATypeConversionDef(string strMnemonic, int typeSize, DATATYPE melvilinType, bool isWritable)
         {
             this.strMnemonic = strMnemonic;
-            this.kepType = kepType;
+            this.melvilinType = melvilinType;
             this.typeSize = typeSize;
             this.IsWritable = isWritable;
 
