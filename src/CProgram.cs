@@ -118,24 +118,26 @@ namespace OpennessInterface
         /// <summary>
         /// Among this program's IOpennessInterface classes, the CExtractor attribute for the
         /// extension with Openness support and the highest Precedence wins. The engineering library
-        /// is then loaded from that attribute's LibrarySearchPath.
+        /// is loaded from that attribute's LibrarySearchPath, which must be known before a class
+        /// that uses the library is looked at.
         /// </summary>
         private static IOpennessInterface CreateExtractor(String strExtension, CCommandLineParser commands)
         {
-            var best = typeof(CProgram).Assembly.GetTypes()
-                .Where(type => typeof(IOpennessInterface).IsAssignableFrom(type) && type.IsClass && !type.IsAbstract)
-                .SelectMany(type => type.GetCustomAttributes<CExtractorAttribute>().Select(attribute => new { type, attribute }))
+            var candidates = typeof(CProgram).Assembly.GetTypes()
+                .SelectMany(type => type.GetCustomAttributes<CExtractorAttribute>(false).Select(attribute => new { type, attribute }))
                 .Where(found => string.Equals(found.attribute.SupportedExtension, strExtension, StringComparison.OrdinalIgnoreCase) && found.attribute.HasOpennessSupport)
-                .OrderByDescending(found => found.attribute.Precedence)
-                .FirstOrDefault();
-            if (best == null)
-            {
-                return null;
-            }
-            m_strLibrarySearchPath = best.attribute.LibrarySearchPath;
+                .OrderByDescending(found => found.attribute.Precedence);
             AppDomain.CurrentDomain.AssemblyResolve -= OnAssemblyResolve;
             AppDomain.CurrentDomain.AssemblyResolve += OnAssemblyResolve;
-            return (IOpennessInterface)Activator.CreateInstance(best.type, commands.SaveIntermediateFiles);
+            foreach (var found in candidates)
+            {
+                m_strLibrarySearchPath = found.attribute.LibrarySearchPath;
+                if (found.type.IsClass && typeof(IOpennessInterface).IsAssignableFrom(found.type))
+                {
+                    return (IOpennessInterface)Activator.CreateInstance(found.type, new object[] { commands.SaveIntermediateFiles });
+                }
+            }
+            return null;
         }
 
         private static Assembly OnAssemblyResolve(object sender, ResolveEventArgs e)
