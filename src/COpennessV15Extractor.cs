@@ -181,7 +181,7 @@ namespace OpennessInterface
                 }
                 foreach (TIAArrayDimension dimension in tType.Dimensions ?? Enumerable.Empty<TIAArrayDimension>())
                 {
-                    strAddress += "[" + (dimension.UpperBound - dimension.LowerBound + 1) + "]";
+                    strAddress += "[" + dimension.Count + "]";
                 }
                 nBitOffset += (bIsBool && !tType.IsArray) ? 1 : tType.typeSize * 8;
                 deviceView.Tags.Add(new CTagItemView(strName, strDataType, strAddress, tType.melvilinType, tType.IsWritable));

@@ -11,6 +11,11 @@ namespace OpennessInterface.TIAPortalUtilities
     {
         public int LowerBound;
         public int UpperBound;
+
+        public int Count
+        {
+            get { return UpperBound - LowerBound + 1; }
+        }
     }
 
     /// <summary>
@@ -61,7 +66,7 @@ namespace OpennessInterface.TIAPortalUtilities
             int nSize = 1;
             foreach (TIAArrayDimension dimension in Dimensions)
             {
-                nSize *= dimension.UpperBound - dimension.LowerBound + 1;
+                nSize *= dimension.Count;
             }
             return nSize;
         }
