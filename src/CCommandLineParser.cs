@@ -60,7 +60,7 @@ namespace OpennessInterface
                 // if a readable output file was specified, record it for later use
                 if (!string.IsNullOrEmpty(strOutArg))
                 {
-                    parser.m_strOutputFile = GetParamValue(strOutArg);
+                    parser.m_strOutputFile = GetParamValue(strOutArg) ?? DefOutputFile;
                 }
             }
             else

@@ -35,6 +35,7 @@ namespace OpennessInterface
                 RegistryKey nupRegKey = rk.OpenSubKey(szSearchPath);
                 if (nupRegKey == null)
                 {
+                    rk.Close();
                     rk = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
                     nupRegKey = rk.OpenSubKey(szSearchPath);
                 }
@@ -54,7 +55,9 @@ namespace OpennessInterface
                             LibrarySearchPath = szInstallPath + szAlternateLibPath;
                         }
                     }
+                    nupRegKey.Close();
                 }
+                rk.Close();
             }
 
             GC.KeepAlive(this);
@@ -75,6 +78,7 @@ namespace OpennessInterface
                 RegistryKey nupRegKey = rk.OpenSubKey(szSearchPath);
                 if (nupRegKey == null)
                 {
+                    rk.Close();
                     rk = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
                     nupRegKey = rk.OpenSubKey(szSearchPath);
                 }
@@ -88,7 +92,9 @@ namespace OpennessInterface
                             LibrarySearchPath = szInstallPath + szLibPath;
                         }
                     }
+                    nupRegKey.Close();
                 }
+                rk.Close();
             }
 
             GC.KeepAlive(this);

@@ -39,9 +39,9 @@ namespace OpennessInterface.Tests
             Assert.True(named.IsValid(ref strDetails));
             Assert.Null(strDetails);
 
-            CCommandLineParser console = CCommandLineParser.ParseCommandLineArguments(new[] { "p.ap15", "-standalone", "-readable:" }, true);
-            Assert.Null(console.OutputFile);
-            Assert.True(console.IsValid(ref strDetails));
+            CCommandLineParser empty = CCommandLineParser.ParseCommandLineArguments(new[] { "p.ap15", "-standalone", "-readable:" }, true);
+            Assert.Equal("out.json", empty.OutputFile);
+            Assert.True(empty.IsValid(ref strDetails));
         }
 
         [Fact]
