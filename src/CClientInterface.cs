@@ -54,14 +54,12 @@ namespace OpennessInterface
             {
                 try
                 {
-                    var localinter = m_serverInterface;
-                    if (localinter == null)
+                    if (m_serverInterface == null)
                     {
-                        string strMessage = messageType.STATUS_COMPLETE_ERROR.ToString() + ": Unable to write to pipe.";
-                        System.Console.WriteLine(strMessage);
+                        System.Console.WriteLine(messageType.STATUS_COMPLETE_ERROR.ToString() + ": Unable to write to pipe.");
                         return false;
                     }
-                    bRetVal = localinter.CheckServerStatus();
+                    bRetVal = m_serverInterface.CheckServerStatus();
                 }
                 catch (EndpointNotFoundException enfe)
                 {
@@ -82,16 +80,14 @@ namespace OpennessInterface
             }
             else if (m_bHasValidEndpoint == true)
             {
-                var localinter = m_serverInterface;
-                if (localinter == null)
+                if (m_serverInterface == null)
                 {
-                    string strMessage = messageType.STATUS_COMPLETE_ERROR.ToString() + ": Unable to write to pipe.";
-                    System.Console.WriteLine(strMessage);
+                    System.Console.WriteLine(messageType.STATUS_COMPLETE_ERROR.ToString() + ": Unable to write to pipe.");
                     return false;
                 }
                 // The server status is checked before every update. If it reports false, the
                 // server is sent a cancel status instead of the message.
-                bRetVal = localinter.CheckServerStatus();
+                bRetVal = m_serverInterface.CheckServerStatus();
                 if (bRetVal == true)
                 {
                     m_serverInterface.UpdateProjectStatus(messageType, message);
@@ -131,8 +127,7 @@ namespace OpennessInterface
             {
                 if (m_serverInterface == null)
                 {
-                    string strMessage = messageType.STATUS_COMPLETE_ERROR.ToString() + ": Unable to write to pipe.";
-                    System.Console.WriteLine(strMessage);
+                    System.Console.WriteLine(messageType.STATUS_COMPLETE_ERROR.ToString() + ": Unable to write to pipe.");
                 }
                 else
                 {
