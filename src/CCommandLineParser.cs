@@ -13,7 +13,7 @@ namespace OpennessInterface
         // Handlers for commandline switch names, typing and other defaults 
         private static readonly string StandAloneModeSwitch = "-standalone";
         private static readonly string ReadableOutputSwitch = "-readable:";
-        private static readonly string SaveIntermidateFiles = "-savetempfiles";
+        private static readonly string SaveIntermediateFilesSwitch = "-savetempfiles";
         private static readonly string SubscriberEndpoint = "-subscriber:";
         private static readonly bool   DefStandalone = false;
         private static readonly bool   DefSaveIntermed = false;
@@ -27,7 +27,7 @@ namespace OpennessInterface
         protected bool m_bSaveIntermediateFiles = false;
         protected bool m_bIsInternalBuild = false;
         protected string m_strInputFile = "";
-        protected string m_strOutputFile = string.Copy(DefOutputFile);
+        protected string m_strOutputFile = DefOutputFile;
         protected string m_strEndpoint = "";
 
         /// <summary>
@@ -66,10 +66,10 @@ namespace OpennessInterface
             else
             {
                 // Get the Subscriber Pipe Endpoint
-                string strInDat = args.FirstOrDefault(IsEnpointSwitch);
+                string strEndpointArg = args.FirstOrDefault(IsEndpointSwitch);
                 // GetParamValue returns null when the switch is absent or empty, so Endpoint can
                 // be null and IsValid then fails in subscriber mode.
-                parser.m_strEndpoint = GetParamValue(strInDat);
+                parser.m_strEndpoint = GetParamValue(strEndpointArg);
             }
 
             // Check if temp files should be preserved
@@ -81,7 +81,7 @@ namespace OpennessInterface
             // ignored.
             if (arg != null && !arg.StartsWith("-"))
             {
-                parser.m_strInputFile = args.FirstOrDefault();
+                parser.m_strInputFile = arg;
             }
 
             // return the commandline parser
@@ -132,9 +132,8 @@ namespace OpennessInterface
         public string ShowUsage(string appName, string version)
         {
             // Returns null outside internal builds, so callers must handle a null usage text.
-            var usage = m_bIsInternalBuild ? 
+            return m_bIsInternalBuild ? 
                 $"{appName} version {version} \nUsage:\n {appName} <input_file_name> -standalone [-savetempfiles | -readable:<output_file_name>]" : null;
-            return usage;
         }
 
 
@@ -205,7 +204,7 @@ namespace OpennessInterface
 
         private static bool IsTempPreserve(string entry)
         {
-            return (string.Compare(entry, SaveIntermidateFiles, StringComparison.InvariantCultureIgnoreCase) == 0);
+            return (string.Compare(entry, SaveIntermediateFilesSwitch, StringComparison.InvariantCultureIgnoreCase) == 0);
         }
 
         private static bool IsOutputFileSwitch(string entry)
@@ -213,7 +212,7 @@ namespace OpennessInterface
             return entry.StartsWith(ReadableOutputSwitch, StringComparison.InvariantCultureIgnoreCase);
         }
 
-        private static bool IsEnpointSwitch(string entry)
+        private static bool IsEndpointSwitch(string entry)
         {
             return entry.StartsWith(SubscriberEndpoint, StringComparison.InvariantCultureIgnoreCase);
         }
