@@ -32,18 +32,18 @@ namespace OpennessInterface
                 RegistryKey rk = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
                 // The 64-bit registry view is read first and the 32-bit view only when the key is
                 // absent there.
-                RegistryKey nupRegKey = rk.OpenSubKey(szSearchPath);
-                if (nupRegKey == null)
+                RegistryKey installRegKey = rk.OpenSubKey(szSearchPath);
+                if (installRegKey == null)
                 {
                     rk.Close();
                     rk = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
-                    nupRegKey = rk.OpenSubKey(szSearchPath);
+                    installRegKey = rk.OpenSubKey(szSearchPath);
                 }
-                if (nupRegKey != null)
+                if (installRegKey != null)
                 {
-                    if (nupRegKey.GetValue("Path") != null)
+                    if (installRegKey.GetValue("Path") != null)
                     {
-                        String szInstallPath = nupRegKey.GetValue("Path").ToString();
+                        String szInstallPath = installRegKey.GetValue("Path").ToString();
                         // Plain string concatenation, so szLibPath must start with its own
                         // separator.
                         if (Directory.Exists(szInstallPath + szLibPath))
@@ -55,12 +55,10 @@ namespace OpennessInterface
                             LibrarySearchPath = szInstallPath + szAlternateLibPath;
                         }
                     }
-                    nupRegKey.Close();
+                    installRegKey.Close();
                 }
                 rk.Close();
             }
-
-            GC.KeepAlive(this);
         }
 
         /// <summary>
@@ -75,29 +73,27 @@ namespace OpennessInterface
             if (! String.IsNullOrEmpty(szSearchPath) &&  ! String.IsNullOrEmpty(szLibPath))
             {
                 RegistryKey rk = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64);
-                RegistryKey nupRegKey = rk.OpenSubKey(szSearchPath);
-                if (nupRegKey == null)
+                RegistryKey installRegKey = rk.OpenSubKey(szSearchPath);
+                if (installRegKey == null)
                 {
                     rk.Close();
                     rk = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry32);
-                    nupRegKey = rk.OpenSubKey(szSearchPath);
+                    installRegKey = rk.OpenSubKey(szSearchPath);
                 }
-                if (nupRegKey != null)
+                if (installRegKey != null)
                 {
-                    if (nupRegKey.GetValue("Path") != null)
+                    if (installRegKey.GetValue("Path") != null)
                     {
-                        String szInstallPath = nupRegKey.GetValue("Path").ToString();
+                        String szInstallPath = installRegKey.GetValue("Path").ToString();
                         if (Directory.Exists(szInstallPath + szLibPath))
                         {
                             LibrarySearchPath = szInstallPath + szLibPath;
                         }
                     }
-                    nupRegKey.Close();
+                    installRegKey.Close();
                 }
                 rk.Close();
             }
-
-            GC.KeepAlive(this);
         }
 
         /// <summary>
@@ -129,8 +125,6 @@ namespace OpennessInterface
                         }
                     }
                 }
-
-                GC.KeepAlive(this);
 
                 return bResult;
             }
