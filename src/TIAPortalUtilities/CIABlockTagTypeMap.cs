@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.Collections.Generic;
 
 namespace OpennessInterface.TIAPortalUtilities
@@ -116,8 +115,7 @@ namespace OpennessInterface.TIAPortalUtilities
                     // Array types are the scalar types shifted up by 20, e.g. 4 becomes 24. Values
                     // of 20 or more are kept as they are, so the map must only hold scalar codes
                     // below 20 for this shift to hold.
-                    DATATYPE retDataType = ((int)type < 20) ? (DATATYPE)((int)type + 20) : type;
-                    dataType = retDataType;
+                    dataType = ((int)type < 20) ? (DATATYPE)((int)type + 20) : type;
                 }
                 else
                 {
@@ -172,7 +170,7 @@ namespace OpennessInterface.TIAPortalUtilities
         /// </summary>
         private static void InitMap()
         {
-            Debug.Assert(true);    // Size     //Type    //Access
+            // Size     //Type    //Access
 
             // Used in Structures and Tags
             m_tDataTypeMap.Add(AddressHelper.TIA_Data_Type_Bool, new TIATypeConversionDef("X", 1, DATATYPE.BOOLEAN, true));
